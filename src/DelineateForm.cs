@@ -504,6 +504,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                             var updatedCatchmentFeature = this._catchmentFeatures.First(item => item.Id == updatedCatchmentId);
                             this._catchmentFeatures.Remove(updatedCatchmentFeature);
                             var newCatchmentfeature = new Feature(newUpdatedCatchmentJA.GetWellKnownBinary(), updatedCatchmentId);
+                            newCatchmentfeature.ColumnValues["OutletId"] = updatedCatchmentFeature.ColumnValues["OutletId"];
                             this._catchmentFeatures.Add(newCatchmentfeature);
                         }
 
@@ -545,6 +546,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                             // The replacement feature keeps the old id, so the manager and the map
                             // stay keyed by the same catchment id.
                             var newCatchmentFeature = new Feature(newCatchmentShapes[i].GetWellKnownBinary(), catchmentIdList[i]);
+                            newCatchmentFeature.ColumnValues["OutletId"] = updatedCatchmentFeature.ColumnValues["OutletId"];
                             this._catchmentFeatures.Add(newCatchmentFeature);
                         }
                     }
@@ -897,14 +899,12 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             var source = this.textBox_DEM.Text;
             if (item.Value == RasterFormat.rasterFormatType.dfs2)
             {
-                Dfs2FileRasterElevationFactory.GetRasterInfo(source, _itemNoDfs, out nx, out ny, out dx, out dy, out Rotation, out Xll_DEM, out Yll_DEM, out strESRIProjection, out bSucces);
+                Dfs2FileRasterElevationFactory.GetRasterInfo(source, _itemNoDfs, out nx, out ny, out dx, out dy, out Xll_DEM, out Yll_DEM, out Rotation, out strESRIProjection, out bSucces);
             }
             else
             {
-                double XllCenter_DEM;
-                EsriRasterASCII_DEMFactory.GetRasterInfo(source, out nx, out ny, out XllCenter_DEM, out dx, out dy, out bSucces);
-                Xll_DEM = XllCenter_DEM;
-                Yll_DEM = XllCenter_DEM;
+                EsriRasterASCII_DEMFactory.GetRasterInfo(source, out nx, out ny, out dx, out Xll_DEM, out Yll_DEM, out bSucces);
+                dy = dx;
                 Rotation = 0.0;
             }
 
@@ -1184,6 +1184,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                                     // held by an earlier manager are dropped and replayed from the
                                     // feature collections below.
                                     this._catchmentDelineationManager = new CatchmentDelineationManager();
+                                    this._catchmentDelineationManager.PreProcessEvent += _delineationEngine_PreProcessEvent;
                                     this._catchmentDelineationManager.PrepareForDelineation(croppedResampledRaster_DEM, bAdjustToHydroClosedPolygons);
                                 }
                                 else
@@ -1194,6 +1195,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
                                     bool bAdjustToHydroClosedPolygons = true;
                                     this._catchmentDelineationManager = new CatchmentDelineationManager();
+                                    this._catchmentDelineationManager.PreProcessEvent += _delineationEngine_PreProcessEvent;
                                     this._catchmentDelineationManager.PrepareForDelineation(croppedRaster_DEM, bAdjustToHydroClosedPolygons);
                                 }
                             }
@@ -1207,12 +1209,14 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
                                     bool bAdjustToHydroClosedPolygons = true;
                                     this._catchmentDelineationManager = new CatchmentDelineationManager();
+                                    this._catchmentDelineationManager.PreProcessEvent += _delineationEngine_PreProcessEvent;
                                     this._catchmentDelineationManager.PrepareForDelineation(resampledRaster_DEM, bAdjustToHydroClosedPolygons);
                                 }
                                 else
                                 {
                                     bool adjustToClosedPolygons = true;
                                     this._catchmentDelineationManager = new CatchmentDelineationManager();
+                                    this._catchmentDelineationManager.PreProcessEvent += _delineationEngine_PreProcessEvent;
                                     this._catchmentDelineationManager.PrepareForDelineation(raster_DEM, adjustToClosedPolygons);
                                 }
                             }
@@ -1237,10 +1241,6 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                             {
                                 this._catchmentDelineationManager.DelineationData.mapProjection_SourceRaster = string.Empty;
                             }
-
-                            // Progress reporting and cancellation run through this handler, which
-                            // raises the cancel flag on the event info object.
-                            this._catchmentDelineationManager.PreProcessEvent += _delineationEngine_PreProcessEvent;
 
                             // Branches and catchments already in the caller's collections are
                             // re-added to the new manager, so it knows the existing network.

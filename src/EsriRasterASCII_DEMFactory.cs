@@ -38,11 +38,11 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             txtLine = sr.ReadLine();
 
             int len = txtLine.Length;
-            // A sixth header line is recognised when its token count differs from ny. Its last
-            // token is then taken as the nodata value.
+            // A sixth header line is recognised when its token count differs from nx, the count
+            // of a data row. Its last token is then taken as the nodata value.
             string[] items = txtLine.Split(Sep, len);
             float DelVal = -9999f;
-            if (items.Length != ny)
+            if (items.Length != nx)
             {
                 DelVal = Convert.ToSingle(items[items.Length - 1], _culture);
                 txtLine = sr.ReadLine();
