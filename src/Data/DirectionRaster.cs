@@ -27,6 +27,14 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
         /// <summary>Row step of each direction.</summary>
         internal static readonly int[] StepY = { 0, 1, 1, 1, 0, -1, -1, -1 };
 
+        /// <summary>The index of the neighbour of cell (i, j) in direction d on an nx x ny grid; -1 off the grid.</summary>
+        internal static int Neighbour(int i, int j, int d, int nx, int ny)
+        {
+            i += StepX[d];
+            j += StepY[d];
+            return i < 0 || j < 0 || i >= nx || j >= ny ? -1 : i + j * nx;
+        }
+
         private static readonly string[] _names =
         {
             "Right", "Up right", "Up", "Up left", "Left", "Down left", "Down", "Down right", "None",
@@ -79,9 +87,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
                 return -1;
             }
 
-            int i = index % this.nx + StepX[direction];
-            int j = index / this.nx + StepY[direction];
-            return this.IsInside(i, j) ? i + j * this.nx : -1;
+            return Neighbour(index % this.nx, index / this.nx, direction, this.nx, this.ny);
         }
 
         internal void Write(BinaryWriter writer)

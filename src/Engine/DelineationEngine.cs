@@ -431,15 +431,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 int cj = c / nx;
                 for (int d = 0; d < 8; d++)
                 {
-                    int ni = ci + DirectionRaster.StepX[d];
-                    int nj = cj + DirectionRaster.StepY[d];
-                    if (!dem.IsInside(ni, nj))
-                    {
-                        continue;
-                    }
-
-                    int m = ni + nj * nx;
-                    if (directions[m] == (d + 4) % 8 && !otherOutlets.Contains(m))
+                    int m = DirectionRaster.Neighbour(ci, cj, d, nx, dem.ny);
+                    if (m >= 0 && directions[m] == (d + 4) % 8 && !otherOutlets.Contains(m))
                     {
                         cells.Add(m);
                     }

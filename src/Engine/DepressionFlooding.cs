@@ -33,8 +33,6 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
             int ny = dem.ny;
             int n = nx * ny;
             int step = Math.Max(1, n / 50);
-            var stepX = DirectionRaster.StepX;
-            var stepY = DirectionRaster.StepY;
 
             // Active cells take part in the flooding; drains are the undefined cells that are not active.
             var active = new bool[n];
@@ -70,7 +68,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 bool isSeed = i == 0 || j == 0 || i == nx - 1 || j == ny - 1;
                 for (int d = 0; d < 8 && !isSeed; d++)
                 {
-                    isSeed = !active[(i + stepX[d]) + (j + stepY[d]) * nx];
+                    isSeed = !active[DirectionRaster.Neighbour(i, j, d, nx, ny)];
                 }
 
                 if (isSeed)
@@ -100,15 +98,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 int cj = c / nx;
                 for (int d = 0; d < 8; d++)
                 {
-                    int ni = ci + stepX[d];
-                    int nj = cj + stepY[d];
-                    if (ni < 0 || nj < 0 || ni >= nx || nj >= ny)
-                    {
-                        continue;
-                    }
-
-                    int m = ni + nj * nx;
-                    if (!active[m] || visited[m])
+                    int m = DirectionRaster.Neighbour(ci, cj, d, nx, ny);
+                    if (m < 0 || !active[m] || visited[m])
                     {
                         continue;
                     }
@@ -164,15 +155,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                     int cj = c / nx;
                     for (int d = 0; d < 8; d++)
                     {
-                        int ni = ci + stepX[d];
-                        int nj = cj + stepY[d];
-                        if (ni < 0 || nj < 0 || ni >= nx || nj >= ny)
-                        {
-                            continue;
-                        }
-
-                        int m = ni + nj * nx;
-                        if (!active[m])
+                        int m = DirectionRaster.Neighbour(ci, cj, d, nx, ny);
+                        if (m < 0 || !active[m])
                         {
                             continue;
                         }
@@ -208,15 +192,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                     int cj = c / nx;
                     for (int d = 0; d < 8; d++)
                     {
-                        int ni = ci + stepX[d];
-                        int nj = cj + stepY[d];
-                        if (ni < 0 || nj < 0 || ni >= nx || nj >= ny)
-                        {
-                            continue;
-                        }
-
-                        int m = ni + nj * nx;
-                        if (lakeNumbers[m] == number && directions[m] == _none)
+                        int m = DirectionRaster.Neighbour(ci, cj, d, nx, ny);
+                        if (m >= 0 && lakeNumbers[m] == number && directions[m] == _none)
                         {
                             directions[m] = (byte)((d + 4) % 8);
                             outletQueue[qTail++] = m;
@@ -253,15 +230,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 double bestSlope = 0;
                 for (int d = 0; d < 8; d++)
                 {
-                    int ni = ci + stepX[d];
-                    int nj = cj + stepY[d];
-                    if (ni < 0 || nj < 0 || ni >= nx || nj >= ny)
-                    {
-                        continue;
-                    }
-
-                    int m = ni + nj * nx;
-                    if (!active[m])
+                    int m = DirectionRaster.Neighbour(ci, cj, d, nx, ny);
+                    if (m < 0 || !active[m])
                     {
                         continue;
                     }
