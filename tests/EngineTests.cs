@@ -69,7 +69,7 @@ namespace CatchmentDelineation.Tests
             return Enumerable.Range(0, c.nx * c.ny).Count(k => c.GetCatchmentNumber(k % c.nx, k / c.nx) == number);
         }
 
-        private static double Area(BaseShape shape) => new NetTopologySuite.IO.WKTReader().Read(shape.GetWellKnownText()).Area;
+        private static double Area(BaseShape shape) => new NetTopologySuite.IO.WKBReader().Read(shape.GetWellKnownBinary()).Area;
 
         [Fact]
         public void FormWritesPreprocessedDataAsEightDfs2Items()

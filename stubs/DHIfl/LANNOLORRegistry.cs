@@ -13,7 +13,7 @@ namespace LANNOLOR.DHIfl
     public class LANNOLORRegistry
     {
         /// <summary>The environment variable holding the home directory.</summary>
-        public const string HomeDirectoryVariable = "MIKE_HOME_DIRECTORY";
+        private const string HomeDirectoryVariable = "MIKE_HOME_DIRECTORY";
 
         /// <summary>
         /// The stand-in has one home directory for every product area; the flag is accepted as the

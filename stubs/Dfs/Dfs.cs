@@ -36,10 +36,6 @@ namespace LANNOLOR.Generic.MikeZero.DFS
 
         int YCount { get; }
 
-        double X0 { get; }
-
-        double Y0 { get; }
-
         double Dx { get; }
 
         double Dy { get; }
@@ -104,21 +100,9 @@ namespace LANNOLOR.Generic.MikeZero.DFS
     /// <summary>An equidistant calendar time axis. The stand-in's files do not store it.</summary>
     public class DfsTemporalAxis
     {
-        internal DfsTemporalAxis(eumUnit timeUnit, DateTime startDateTime, int startTimeOffset, int timeStep)
+        internal DfsTemporalAxis()
         {
-            this.TimeUnit = timeUnit;
-            this.StartDateTime = startDateTime;
-            this.StartTimeOffset = startTimeOffset;
-            this.TimeStep = timeStep;
         }
-
-        public eumUnit TimeUnit { get; }
-
-        public DateTime StartDateTime { get; }
-
-        public int StartTimeOffset { get; }
-
-        public int TimeStep { get; }
     }
 
     /// <summary>File-wide header values.</summary>
@@ -170,7 +154,7 @@ namespace LANNOLOR.Generic.MikeZero.DFS
 
         public DfsTemporalAxis CreateTemporalEqCalendarAxis(eumUnit timeUnit, DateTime startDateTime, int startTimeOffset, int timeStep)
         {
-            return new DfsTemporalAxis(timeUnit, startDateTime, startTimeOffset, timeStep);
+            return new DfsTemporalAxis();
         }
 
         public IDfsAxisEqD2 CreateAxisEqD2(eumUnit axisUnit, int xCount, double x0, double dx, int yCount, double y0, double dy)

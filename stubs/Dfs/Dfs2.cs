@@ -65,7 +65,7 @@ namespace LANNOLOR.Generic.MikeZero.DFS.dfs123
             }
 
             var fileInfo = new DfsFileInfo(this._projection, this.DeleteValueFloat);
-            this._file = Dfs2File.Create(fileName, this.FileTitle, fileInfo, this._spatialAxis, this.DataType, this._items);
+            this._file = Dfs2File.Create(fileName, this.FileTitle, fileInfo, (DfsAxisEqD2)this._spatialAxis, this.DataType, this._items);
         }
 
         /// <summary>The file made by CreateFile, open for writing its data.</summary>
@@ -116,7 +116,7 @@ namespace LANNOLOR.Generic.MikeZero.DFS.dfs123
         }
 
         /// <summary>Writes the header and keeps the file open for the data.</summary>
-        internal static Dfs2File Create(string fileName, string title, DfsFileInfo fileInfo, IDfsAxisEqD2 axis, int dataType, IList<DfsDynamicItemInfo> items)
+        internal static Dfs2File Create(string fileName, string title, DfsFileInfo fileInfo, DfsAxisEqD2 axis, int dataType, IList<DfsDynamicItemInfo> items)
         {
             var writer = new BinaryWriter(new FileStream(fileName, FileMode.Create, FileAccess.Write));
             try

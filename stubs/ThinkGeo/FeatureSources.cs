@@ -40,11 +40,6 @@ namespace ThinkGeo.MapSuite.Core
             this.IsOpen = false;
         }
 
-        public int GetCount()
-        {
-            return this.GetCountCore();
-        }
-
         /// <summary>The features whose shape relates to targetShape as queryType says (in the map's system).</summary>
         public Collection<Feature> SpatialQuery(BaseShape targetShape, QueryType queryType, IEnumerable<string> returningColumnNames)
         {

@@ -14,8 +14,6 @@ namespace ThinkGeo.MapSuite.Core
     {
         private readonly List<KeyValuePair<string, T>> _items = new List<KeyValuePair<string, T>>();
 
-        public int Count => this._items.Count;
-
         public T this[string key]
         {
             get
@@ -60,11 +58,6 @@ namespace ThinkGeo.MapSuite.Core
                 this._items.RemoveAt(index);
                 this._items.Insert(0, entry);
             }
-        }
-
-        internal IEnumerable<KeyValuePair<string, T>> GetKeyedItems()
-        {
-            return this._items;
         }
 
         public IEnumerator<T> GetEnumerator()
@@ -161,13 +154,8 @@ namespace ThinkGeo.MapSuite.Core
         public bool RequireIndex { get; set; } = true;
     }
 
-    /// <summary>Base of the layers drawn on top of the map in screen space.</summary>
-    public abstract class AdornmentLayer : Layer
-    {
-    }
-
     /// <summary>A scale bar in the lower left corner, with a round length in m or km.</summary>
-    public class ScaleLineAdornmentLayer : AdornmentLayer
+    public class ScaleLineAdornmentLayer : Layer
     {
         private const int MaxBarPixels = 120;
 

@@ -53,11 +53,6 @@ namespace ThinkGeo.MapSuite.Core
             return new WKBWriter().Write(this.ToGeometry());
         }
 
-        public string GetWellKnownText()
-        {
-            return new WKTWriter().Write(this.ToGeometry());
-        }
-
         /// <summary>The point of this shape nearest to targetShape (planar, in the shape's own units).</summary>
         public PointShape GetClosestPointTo(PointShape targetShape, GeographyUnit shapeUnit)
         {
@@ -73,7 +68,7 @@ namespace ThinkGeo.MapSuite.Core
         }
 
         /// <summary>A new shape of the same kind with every vertex passed through convert.</summary>
-        public virtual BaseShape ConvertVertices(Func<double, double, Vertex> convert)
+        public BaseShape ConvertVertices(Func<double, double, Vertex> convert)
         {
             return FromGeometry(ConvertGeometry(this.ToGeometry(), convert));
         }
@@ -154,10 +149,6 @@ namespace ThinkGeo.MapSuite.Core
     /// <summary>A point.</summary>
     public class PointShape : BaseShape
     {
-        public PointShape()
-        {
-        }
-
         public PointShape(double x, double y)
         {
             this.X = x;
@@ -343,13 +334,6 @@ namespace ThinkGeo.MapSuite.Core
         internal double CenterX => (this.UpperLeftPoint.X + this.LowerRightPoint.X) / 2;
 
         internal double CenterY => (this.UpperLeftPoint.Y + this.LowerRightPoint.Y) / 2;
-
-        /// <summary>The bounding box of the converted rectangle.</summary>
-        public override BaseShape ConvertVertices(Func<double, double, Vertex> convert)
-        {
-            var envelope = ConvertGeometry(this.ToGeometry(), convert).EnvelopeInternal;
-            return new RectangleShape(envelope.MinX, envelope.MaxY, envelope.MaxX, envelope.MinY);
-        }
 
         internal static RectangleShape FromCenter(double centerX, double centerY, double width, double height)
         {

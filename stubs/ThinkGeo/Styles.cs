@@ -206,12 +206,9 @@ namespace ThinkGeo.MapSuite.Core
     {
         public PointStyle(PointSymbolType symbolType, GeoSolidBrush symbolSolidBrush, int symbolSize)
         {
-            this.SymbolType = symbolType;
             this.SymbolSolidBrush = symbolSolidBrush;
             this.SymbolSize = symbolSize;
         }
-
-        public PointSymbolType SymbolType { get; set; }
 
         public GeoSolidBrush SymbolSolidBrush { get; set; }
 

@@ -10,8 +10,7 @@ namespace ThinkGeo.MapSuite.Core
     /// <summary>The last zoom level a zoom level's styles apply to.</summary>
     public enum ApplyUntilZoomLevel
     {
-        Level01 = 1, Level02, Level03, Level04, Level05, Level06, Level07, Level08, Level09, Level10,
-        Level11, Level12, Level13, Level14, Level15, Level16, Level17, Level18, Level19, Level20
+        Level20 = 20
     }
 
     /// <summary>Drawing quality of the map (carried only).</summary>
