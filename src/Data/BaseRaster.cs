@@ -91,10 +91,16 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
             return i >= 0 && j >= 0 && i < this.nx && j < this.ny;
         }
 
+        /// <summary>The fractional cell position of a map point on this grid.</summary>
+        internal Pixel ToFractionalPixel(Point point)
+        {
+            return MapToPixel(point.X, point.Y, this.dx, this.dy, this.Rotation, this.LowerLeftCorner.X, this.LowerLeftCorner.Y);
+        }
+
         /// <summary>The index of the cell under a map point, or -1 outside the grid.</summary>
         internal int GetCellIndex(Point point)
         {
-            var pixel = MapToPixel(point.X, point.Y, this.dx, this.dy, this.Rotation, this.LowerLeftCorner.X, this.LowerLeftCorner.Y);
+            var pixel = this.ToFractionalPixel(point);
             if (double.IsNaN(pixel.ix) || double.IsNaN(pixel.iy) || pixel.ix < 0 || pixel.iy < 0
                 || pixel.ix >= this.nx || pixel.iy >= this.ny)
             {

@@ -100,7 +100,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
             return new DirectionRaster(grid, PpddArrays.ReadBytes(reader));
         }
 
-        private static byte[] NewEmpty(int count)
+        internal static byte[] NewEmpty(int count)
         {
             var directions = new byte[count];
             for (int k = 0; k < count; k++)

@@ -40,7 +40,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
         /// </summary>
         public Pixel MapToPixel(Point point)
         {
-            var pixel = MapToPixel(point.X, point.Y, this.dx, this.dy, this.Rotation, this.LowerLeftCorner.X, this.LowerLeftCorner.Y);
+            var pixel = this.ToFractionalPixel(point);
             float z = this.DelVal;
             if (this.IsInside(pixel.FloorX, pixel.FloorY))
             {

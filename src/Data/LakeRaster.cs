@@ -36,12 +36,6 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
             return this.IsLake(pixel.FloorX, pixel.FloorY);
         }
 
-        /// <summary>True when the cell at index is in a lake.</summary>
-        internal bool IsLake(int index)
-        {
-            return this._lakeNumbers[index] != 0;
-        }
-
         /// <summary>The level of the lake holding the cell (NaN when none).</summary>
         public float GetLakeLevel(int i, int j)
         {

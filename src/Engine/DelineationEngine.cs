@@ -100,7 +100,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
         /// <summary>The branch AddNewBranchFromUpStreamPoint would add, nothing stored; null when none.</summary>
         public WellKnownLineString TraceBranchFromUpstreamPoint(Point upstreamPoint)
         {
-            return this._TraceBranch(upstreamPoint, out List<int> cells, out WellKnownLineString line) ? line : null;
+            return this._TraceBranch(upstreamPoint, out _, out WellKnownLineString line) ? line : null;
         }
 
         /// <summary>Adds (or replaces) a branch over every cell the line passes through.</summary>
@@ -204,7 +204,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
             var dem = this._Dem;
             var cells = new List<int>();
             var pixels = line.Points
-                .Select(p => BaseRaster.MapToPixel(p.X, p.Y, dem.dx, dem.dy, dem.Rotation, dem.LowerLeftCorner.X, dem.LowerLeftCorner.Y))
+                .Select(dem.ToFractionalPixel)
                 .ToList();
             if (pixels.Count == 1)
             {
@@ -319,11 +319,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 return false;
             }
 
-            var existing = catchments.Find(newId);
-            if (existing != null)
-            {
-                catchments.Remove(existing);
-            }
+            this.RemoveCatchment(newId);
 
             var former = catchments.FindByNumber(catchments.Numbers[outlet]);
             var entry = catchments.Add(newId, outlet);
@@ -357,12 +353,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 return false;
             }
 
-            var existing = catchments.Find(id);
-            if (existing != null)
-            {
-                catchments.Remove(existing);
-            }
-
+            this.RemoveCatchment(id);
             var entry = catchments.Add(id, outlet);
             foreach (int cell in this._CellsInside(polygon))
             {
@@ -450,7 +441,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
             foreach (var ring in polygon.Polygons.SelectMany(rings => rings))
             {
                 var pixels = ring
-                    .Select(p => BaseRaster.MapToPixel(p.X, p.Y, dem.dx, dem.dy, dem.Rotation, dem.LowerLeftCorner.X, dem.LowerLeftCorner.Y))
+                    .Select(dem.ToFractionalPixel)
                     .ToList();
                 for (int k = 0; k < pixels.Count; k++)
                 {

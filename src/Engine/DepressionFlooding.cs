@@ -120,11 +120,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
             }
 
             // Lakes: 8-connected flooded cells (neighbouring flooded cells share one level).
-            var directions = new byte[n];
-            for (int k = 0; k < n; k++)
-            {
-                directions[k] = _none;
-            }
+            var directions = DirectionRaster.NewEmpty(n);
 
             var lakeNumbers = new int[n];
             var lakes = new List<LakePixel>();
@@ -290,15 +286,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 int cj = c / nx;
                 for (int d = 0; d < 8; d++)
                 {
-                    int ni = ci + DirectionRaster.StepX[d];
-                    int nj = cj + DirectionRaster.StepY[d];
-                    if (ni < 0 || nj < 0 || ni >= nx || nj >= ny)
-                    {
-                        continue;
-                    }
-
-                    int m = ni + nj * nx;
-                    if (!active[m] && !drain[m])
+                    int m = DirectionRaster.Neighbour(ci, cj, d, nx, ny);
+                    if (m >= 0 && !active[m] && !drain[m])
                     {
                         drain[m] = true;
                         queue[tail++] = m;
@@ -320,9 +309,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
         {
             foreach (int d in _drainSearchOrder)
             {
-                int ni = i + DirectionRaster.StepX[d];
-                int nj = j + DirectionRaster.StepY[d];
-                if (ni < 0 || nj < 0 || ni >= nx || nj >= ny || !active[ni + nj * nx])
+                int m = DirectionRaster.Neighbour(i, j, d, nx, ny);
+                if (m < 0 || !active[m])
                 {
                     return (byte)d;
                 }
