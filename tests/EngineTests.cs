@@ -225,6 +225,9 @@ namespace CatchmentDelineation.Tests
             Assert.Equal(Up(0) - Up(6), Count(m, 14, 0));
             Assert.Equal((Up(0) - Up(6)) * 100, Area(shapes[0]), 6);
             Assert.Empty(shapes[1].Polygons);
+            Assert.True(m.CanAddCatchmentAtPoint(At(10, 9)));
+            Assert.True(m.AddNewCatchmentFromOutletPoint(At(10, 9), true, "lake", out _, out _, out _));
+            Assert.False(m.CanAddCatchmentAtPoint(At(10, 9)));
         }
 
         [Fact]

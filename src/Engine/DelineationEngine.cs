@@ -279,11 +279,22 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
 
         #region Catchments
 
-        /// <summary>True when the cell under the point is on the grid, defined and not an outlet.</summary>
+        /// <summary>
+        /// True when the cell under the point is on the grid, defined and not an outlet, and, for a lake
+        /// cell, the lake's outlet (where an outlet in the lake is moved to) is not an outlet either.
+        /// </summary>
         public bool CanAddCatchmentAtPoint(Point point)
         {
-            int cell = this._Dem.GetCellIndex(point);
-            return cell >= 0 && this._Dem.IsDefined(cell) && !this.DelineationData.CatchmentRaster.IsOutlet(cell);
+            var dem = this._Dem;
+            var catchments = this.DelineationData.CatchmentRaster;
+            int cell = dem.GetCellIndex(point);
+            if (cell < 0 || !dem.IsDefined(cell) || catchments.IsOutlet(cell))
+            {
+                return false;
+            }
+
+            var lake = this.DelineationData.LakeRaster.GetLakePixel(cell % dem.nx, cell / dem.nx);
+            return lake == null || !catchments.IsOutlet(lake.outletPixel.FloorX + lake.outletPixel.FloorY * dem.nx);
         }
 
         /// <summary>

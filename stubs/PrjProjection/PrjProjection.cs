@@ -51,10 +51,10 @@ namespace LANNOLOR.MapSuite.Core
             }
         }
 
-        /// <summary>WKT of the spherical (web) Mercator system, EPSG:3857.</summary>
+        /// <summary>WKT of WGS 84 geographic longitude/latitude in decimal degrees, the map system of a geographic raster.</summary>
         public static string GetGoogleMapParametersString()
         {
-            return ProjectedCoordinateSystem.WebMercator.WKT;
+            return GeographicCoordinateSystem.WGS84.WKT;
         }
 
         public override Vertex ConvertToExternalProjection(double x, double y)

@@ -191,11 +191,12 @@ namespace ThinkGeo.MapSuite.DesktopEdition
                 }
 
                 polygon.OuterRing.Vertices.Add(this._trackVertices[0]);
-                this._trackVertices.Clear();
                 this.TrackShapeLayer.InternalFeatures.Add(new Feature(polygon));
                 this.TrackEnded?.Invoke(this, new TrackEndedTrackInteractiveOverlayEventArgs());
             }
 
+            // A double click with fewer than three vertices closes nothing, but drops them too.
+            this._trackVertices.Clear();
             return true;
         }
     }

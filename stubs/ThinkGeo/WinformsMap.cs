@@ -1,6 +1,6 @@
 // Stand-in for ThinkGeo.MapSuite.DesktopEdition (ThinkGeo MapSuite, not to be had): the map control. A plain,
-// double-buffered control that draws its overlays in order, zooms and pans its extent, and passes left clicks
-// to its track overlay.
+// double-buffered control that draws its overlays in order, zooms and pans its extent (by a drag too), and
+// passes left clicks to its track overlay.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -43,6 +43,9 @@ namespace ThinkGeo.MapSuite.DesktopEdition
     {
         private RectangleShape _currentExtent = new RectangleShape(-180, 90, 180, -90);
         private Size _lastSize;
+        private Point? _dragStart;
+        private RectangleShape _dragExtent;
+        private bool _dragged;
 
         public WinformsMap()
         {
@@ -226,7 +229,10 @@ namespace ThinkGeo.MapSuite.DesktopEdition
             base.OnSizeChanged(e);
         }
 
-        /// <summary>A left button press goes to the track overlay (a polygon vertex, or the end of the polygon).</summary>
+        /// <summary>
+        /// A left button press goes to the track overlay (a polygon vertex, or the end of the polygon); with no
+        /// track running it may start a drag.
+        /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
@@ -235,6 +241,9 @@ namespace ThinkGeo.MapSuite.DesktopEdition
                 return;
             }
 
+            this._dragged = false;
+            this._dragStart = this.TrackOverlay.TrackMode == TrackMode.None ? e.Location : (Point?)null;
+            this._dragExtent = this.CurrentExtent;
             var world = ExtentHelper.ToWorldCoordinate(this.CurrentExtent, e.X, e.Y, this.Width, this.Height);
             if (this.TrackOverlay.MouseDown(world.X, world.Y, e.Clicks))
             {
@@ -242,11 +251,40 @@ namespace ThinkGeo.MapSuite.DesktopEdition
             }
         }
 
-        /// <summary>A left click (not the second of a double click) goes to the track overlay as a map click.</summary>
+        /// <summary>A left-button drag with no track running moves the view so the point under the mouse stays under it.</summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (this._dragStart == null || (e.Button & MouseButtons.Left) == 0)
+            {
+                return;
+            }
+
+            int dx = e.X - this._dragStart.Value.X;
+            int dy = e.Y - this._dragStart.Value.Y;
+            if (!this._dragged && Math.Abs(dx) <= SystemInformation.DragSize.Width / 2 && Math.Abs(dy) <= SystemInformation.DragSize.Height / 2)
+            {
+                return;
+            }
+
+            this._dragged = true;
+            double unitsPerPixel = this._dragExtent.Width / this.Width;
+            this._currentExtent = new RectangleShape(this._dragExtent.UpperLeftPoint.X - dx * unitsPerPixel, this._dragExtent.UpperLeftPoint.Y + dy * unitsPerPixel,
+                                                     this._dragExtent.LowerRightPoint.X - dx * unitsPerPixel, this._dragExtent.LowerRightPoint.Y + dy * unitsPerPixel);
+            this.Invalidate();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            this._dragStart = null;
+        }
+
+        /// <summary>A left click (not the second of a double click, nor the end of a drag) goes to the track overlay as a map click.</summary>
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            if (e.Button != MouseButtons.Left || e.Clicks != 1 || this.Width <= 0 || this.Height <= 0)
+            if (e.Button != MouseButtons.Left || e.Clicks != 1 || this._dragged || this.Width <= 0 || this.Height <= 0)
             {
                 return;
             }
