@@ -285,16 +285,9 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
         /// </summary>
         public bool CanAddCatchmentAtPoint(Point point)
         {
-            var dem = this._Dem;
             var catchments = this.DelineationData.CatchmentRaster;
-            int cell = dem.GetCellIndex(point);
-            if (cell < 0 || !dem.IsDefined(cell) || catchments.IsOutlet(cell))
-            {
-                return false;
-            }
-
-            var lake = this.DelineationData.LakeRaster.GetLakePixel(cell % dem.nx, cell / dem.nx);
-            return lake == null || !catchments.IsOutlet(lake.outletPixel.FloorX + lake.outletPixel.FloorY * dem.nx);
+            int cell = this._Dem.GetCellIndex(point);
+            return cell >= 0 && this._Dem.IsDefined(cell) && !catchments.IsOutlet(cell) && !catchments.IsOutlet(this._LakeOutlet(cell));
         }
 
         /// <summary>
@@ -319,10 +312,9 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
                 return false;
             }
 
-            var lake = this.DelineationData.LakeRaster.GetLakePixel(outlet % dem.nx, outlet / dem.nx);
-            if (allowCatchmentOutletInLake && lake != null)
+            if (allowCatchmentOutletInLake)
             {
-                outlet = lake.outletPixel.FloorX + lake.outletPixel.FloorY * dem.nx;
+                outlet = this._LakeOutlet(outlet);
             }
 
             if (catchments.IsOutlet(outlet))
@@ -413,6 +405,13 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Engine
             {
                 catchments.Remove(entry);
             }
+        }
+
+        /// <summary>For a lake cell, the cell of its lake's outlet, where an outlet in the lake moves to; else the cell.</summary>
+        private int _LakeOutlet(int cell)
+        {
+            var lake = this.DelineationData.LakeRaster.GetLakePixel(cell % this._Dem.nx, cell / this._Dem.nx);
+            return lake == null ? cell : lake.outletPixel.FloorX + lake.outletPixel.FloorY * this._Dem.nx;
         }
 
         /// <summary>

@@ -160,8 +160,7 @@ namespace ThinkGeo.MapSuite.DesktopEdition
                     break;
             }
 
-            this._currentExtent = new RectangleShape(extent.UpperLeftPoint.X + dx, extent.UpperLeftPoint.Y + dy,
-                                                     extent.LowerRightPoint.X + dx, extent.LowerRightPoint.Y + dy);
+            this._currentExtent = Shifted(extent, dx, dy);
         }
 
         /// <summary>Redraws the map (the stand-in keeps no per-overlay image, so all of it).</summary>
@@ -269,8 +268,7 @@ namespace ThinkGeo.MapSuite.DesktopEdition
 
             this._dragged = true;
             double unitsPerPixel = this._dragExtent.Width / this.Width;
-            this._currentExtent = new RectangleShape(this._dragExtent.UpperLeftPoint.X - dx * unitsPerPixel, this._dragExtent.UpperLeftPoint.Y + dy * unitsPerPixel,
-                                                     this._dragExtent.LowerRightPoint.X - dx * unitsPerPixel, this._dragExtent.LowerRightPoint.Y + dy * unitsPerPixel);
+            this._currentExtent = Shifted(this._dragExtent, -dx * unitsPerPixel, dy * unitsPerPixel);
             this.Invalidate();
         }
 
@@ -291,6 +289,12 @@ namespace ThinkGeo.MapSuite.DesktopEdition
 
             var world = ExtentHelper.ToWorldCoordinate(this.CurrentExtent, e.X, e.Y, this.Width, this.Height);
             this.TrackOverlay.MouseClick(world.X, world.Y);
+        }
+
+        private static RectangleShape Shifted(RectangleShape extent, double dx, double dy)
+        {
+            return new RectangleShape(extent.UpperLeftPoint.X + dx, extent.UpperLeftPoint.Y + dy,
+                                      extent.LowerRightPoint.X + dx, extent.LowerRightPoint.Y + dy);
         }
 
         private void ZoomToFactor(double factor)
