@@ -36,7 +36,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             _delineationEngine.PreProcessEvent += _PreProcessEvent;
 
             // Built after the engine exists, because it reads the raster projection from the
-            // engine's data.
+            // engine's data. The previous projection is closed first.
+            _FeatureToDEMProjection?.Close();
             _FeatureToDEMProjection = _CreateFeatureToDEMProjection();
         }
 
@@ -55,6 +56,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                                     AssumeInternalUndefinedAreasAsLakes /*assume undefined internal areas to be lakes*/,
                                     true);
 
+            _FeatureToDEMProjection?.Close();
             _FeatureToDEMProjection = _CreateFeatureToDEMProjection();
         }
 
@@ -195,19 +197,18 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
             Solutions.GISManager.Common.Geometry geom_shape1_DEMProjection = null;
             // A null or empty id sends a null geometry for that part, as in the terminal case
-            // where id2 is empty. The shapes are not reprojected here, so they must already be in
-            // grid coordinates.
+            // where id2 is empty. The shapes are reprojected to the grid, as in MergeBranches.
             if (!string.IsNullOrEmpty(id1))
             {
                 geom_shape1_DEMProjection = new Solutions.GISManager.Common.Geometry();
-                geom_shape1_DEMProjection.WellKnownBinary = lineShape1.GetWellKnownBinary();
+                geom_shape1_DEMProjection.WellKnownBinary = _ReprojectFeatureToDEM(lineShape1).GetWellKnownBinary();
             }
 
             Solutions.GISManager.Common.Geometry geom_shape2_DEMProjection = null;
             if (!string.IsNullOrEmpty(id2))
             {
                 geom_shape2_DEMProjection = new Solutions.GISManager.Common.Geometry();
-                geom_shape2_DEMProjection.WellKnownBinary = lineShape2.GetWellKnownBinary();
+                geom_shape2_DEMProjection.WellKnownBinary = _ReprojectFeatureToDEM(lineShape2).GetWellKnownBinary();
             }
 
             _delineationEngine.CutBranch(id_cut, id1, id2, geom_shape1_DEMProjection, geom_shape2_DEMProjection);
@@ -285,10 +286,11 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             catch (Exception exp)
             {
                 MessageBox.Show(exp.Message);
-                // Only the new shape is reset here; updatedCatchmentId and updatedCatchmentShape
-                // keep whatever the engine set before the exception.
-                newCatchmentId = string.Empty;
+                // Every out value is reset, so nothing the engine set before the exception reaches
+                // the caller.
                 newCatchmentShape = null;
+                updatedCatchmentId = string.Empty;
+                updatedCatchmentShape = null;
                 return false;
             }
 

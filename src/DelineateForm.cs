@@ -141,11 +141,9 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
         private void toolStripButtonPan_Click(object sender, EventArgs e)
         {
-            // Pan mode is set directly here, without going through ChangeCursorState. The digitize
-            // TrackEnded handler is therefore not unsubscribed on this path.
-            _cursorState = cursorStateEnum.NONE;
-            SetTracingButtonTexts();
-            this.Cursor = Cursors.Default;
+            // Pan mode goes through ChangeCursorState, so leaving digitize mode also unsubscribes
+            // its TrackEnded handler and stops polygon tracking.
+            ChangeCursorState(cursorStateEnum.NONE);
         }
 
         private void toolStripButtonZoomIn_Click(object sender, EventArgs e)
@@ -976,6 +974,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 var pp2 = crs.ConvertToExternalProjection(Xur_crop, Yur_crop);
                 Xur_crop = pp2.X;
                 Yur_crop = pp2.Y;
+                crs.Close();
             }
         }
 
@@ -1289,9 +1288,11 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                         case RasterFormat.rasterFormatType.preprocessedDEM:
                             this.preprocessProgressBar.MyText = LANNOLOR.MHydro.CatchmentDelineation.GUI.Properties.Resources.DelineateForm_LoadingPPDD;
                             this.preprocessProgressBar.Refresh();
-                            // A preprocessed file is loaded into the existing manager, not a new
-                            // one. Its own geography unit and projection are used instead of the
-                            // radio buttons.
+                            // A preprocessed file is loaded into the existing manager, or a new one
+                            // after a failed or canceled run. Its own geography unit and projection
+                            // are used instead of the radio buttons.
+                            if (this._catchmentDelineationManager == null)
+                                this._catchmentDelineationManager = new CatchmentDelineationManager();
                             this._catchmentDelineationManager.OpenPreprocessedDelineationFile(this.textBox_DEM.Text);
                             this.preprocessProgressBar.MyText = LANNOLOR.MHydro.CatchmentDelineation.GUI.Properties.Resources.DelineateForm_PreparingGraphics;
                             this.preprocessProgressBar.Refresh();
@@ -1308,9 +1309,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 }
                 catch (CanceledByUserException)
                 {
-                    // The manager is set to null after a cancel. Later handlers that use it, such
-                    // as saving or reprojection for a preprocessed file, will throw until
-                    // preprocessing succeeds again.
+                    // The manager is set to null after a cancel. Loading a preprocessed file
+                    // makes a new one; saving shows an error until preprocessing succeeds again.
                     this._catchmentDelineationManager = null;
                     this.preprocessProgressBar.MyText = LANNOLOR.MHydro.CatchmentDelineation.GUI.Properties.Resources.DelineateForm_PP_CanceledByUser;
                     this.preprocessProgressBar.Value = 0;
@@ -1356,8 +1356,12 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 {
                     var myPPDDfile = dialog_SavePreProcessingData.FileName;
                     // Saving needs a successfully prepared manager. If it is null or not prepared,
-                    // the exception is not caught here.
+                    // the exception is shown in a message box.
                     this._catchmentDelineationManager.DelineationData.SavePreprocessedDelineationData(myPPDDfile);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "MIKE HYDRO", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
@@ -1518,7 +1522,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                                           "Warning");
 
                         var prj = shpLayer.FeatureSource.Projection as LANNOLOR.MapSuite.Core.PrjProjection;
-                        if (prj.IsOpen)
+                        if (prj != null && prj.IsOpen)
                         {
                             prj.Close();
                         }
@@ -1527,7 +1531,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                         // conversion.
                         shpLayer.FeatureSource.Projection = null;
                     }
-                    else
+                    else if (shpLayer.FeatureSource.Projection != null)
                     {
                         var prj = shpLayer.FeatureSource.Projection as LANNOLOR.MapSuite.Core.PrjProjection;
                         if (prj.IsOpen)

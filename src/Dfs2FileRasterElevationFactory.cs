@@ -86,9 +86,10 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         /// </summary>
         private static bool _ReadDfs2Item(string Dfs2FilePath, int ItemNumber, int TimeStepNr, out int nx, out int ny, out double dx, out double dy, out double long0, out double lat0, out String sUTM, out double Rotation, out float fDelVal, out String sItemName, out float[] Arr)
         {
+            Dfs2File dfsFile = null;
             try
             {
-                Dfs2File dfsFile = DfsFileFactory.Dfs2FileOpen(Dfs2FilePath);
+                dfsFile = DfsFileFactory.Dfs2FileOpen(Dfs2FilePath);
 
                 // Only equidistant 2D grids with an existing item are accepted. Anything else
                 // falls through to the invalid defaults.
@@ -117,10 +118,12 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
 
                 Arr = (float[])dfsFile.ReadItemTimeStep(ItemNumber, TimeStepNr - 1).Data;
-                // Values are converted in place to the base unit of the item's quantity, so
-                // elevations are returned in base units rather than file units.
+                // Values other than the delete value are converted in place to the base unit of
+                // the item's quantity, so elevations are returned in base units rather than file units.
                 for (Int64 i = 0; i < Arr.LongLength; i++)
                 {
+                    if (Arr[i] == fDelVal)
+                        continue;
                     double DataValue = eumUtil.ConvertToBase(dfsFile.ItemInfo[ItemNumber - 1].Quantity, Arr[i]);
                     Arr[i] = (float)DataValue;
                 }
@@ -131,6 +134,11 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             }
             catch
             {
+            }
+            finally
+            {
+                if (dfsFile != null)
+                    dfsFile.Close();
             }
 
             //INVALID
@@ -379,9 +387,10 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         public static void GetRasterInfo(string dfs2FilePath, int itemNo, out int nx, out int ny, out double dx, out double dy,
                                                                            out double easting, out double northing, out double rotation, out String sProjStr, out bool status)
         {
+            Dfs2File dfsFile = null;
             try
             {
-                Dfs2File dfsFile = DfsFileFactory.Dfs2FileOpen(dfs2FilePath);
+                dfsFile = DfsFileFactory.Dfs2FileOpen(dfs2FilePath);
 
                 if (itemNo <= 0 || itemNo > dfsFile.ItemInfo.Count)
                     throw new Exception();
@@ -407,6 +416,11 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             catch
             {
                 //INVALID
+            }
+            finally
+            {
+                if (dfsFile != null)
+                    dfsFile.Close();
             }
             nx = 0;
             ny = 0;

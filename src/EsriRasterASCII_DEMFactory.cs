@@ -16,20 +16,23 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         /// <summary>
         /// The header must have exactly five lines: ncols, nrows, xllcorner, yllcorner, cellsize.
         /// If nodata_value follows, it sets the delete value; otherwise the delete value is -9999.
+        /// A header that cannot be read gives null with status false.
         /// </summary>
         public static ElevationRaster ReadEsriRasterAsciifile(string filePath, out bool status)
         {
             string txtLine = string.Empty;
             char[] Sep = " ,\t".ToCharArray(); //Both comma, or space or tab can be sep sign.
             CultureInfo _culture = CultureInfo.InvariantCulture;
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            StreamReader sr = new StreamReader(fs);
+            using FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using StreamReader sr = new StreamReader(fs);
 
             //Read header;
             int nx, ny;
             double cellsize;
             double xllcorner, yllcorner;
             ReadHeader(sr, out nx, out ny, out cellsize, out xllcorner, out yllcorner, out status);
+            if (!status)
+                return null;
 
             double minElevation = 0.0;
 
@@ -62,6 +65,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
                 foreach (string item in lineItems)
                 {
+                    if (idx == nx * ny)
+                        break;
                     try
                     {
                         float val = float.Parse(item, NumberStyles.Float, _culture);
@@ -102,8 +107,8 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         {
             try
             {
-                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                StreamReader sr = new StreamReader(fs);
+                using FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                using StreamReader sr = new StreamReader(fs);
                 ReadHeader(sr, out nx, out ny, out cellsize, out xllcorner, out yllcorner, out status);
                 return;
             }

@@ -147,6 +147,23 @@ namespace CatchmentDelineation.Tests
         }
 
         [Fact]
+        public void CutPartsInFeatureCoordinatesAreReprojectedToTheGrid()
+        {
+            var m = Valleys();
+            m.DelineationData.mapProjection_SourceRaster = ReaderTests.Utm32;
+            var path = T.TempFile(".ppdd");
+            m.DelineationData.SavePreprocessedDelineationData(path);
+            var r = new CatchmentDelineationManager { FeatureProjection = ReaderTests.Wgs84 };
+            r.OpenPreprocessedDelineationFile(path);
+            var toFeature = new LANNOLOR.MapSuite.Core.PrjProjection(ReaderTests.Utm32, ReaderTests.Wgs84);
+            Func<int, int, int, LineShape> line = (i, j0, j1) => (LineShape)toFeature.ConvertToExternalProjection(Line(i, j0, j1));
+            r.AddNewBranchFromShape(line(5, 6, 0), "b1");
+            r.CutBranch("b1", "c1", "c2", line(5, 9, 8), line(5, 1, 0));
+            var branches = r.DelineationData.BranchRaster;
+            Assert.Equal(new[] { true, true, false, true }, new[] { 9, 8, 4, 1 }.Select(j => branches.IsBranchPixel(5, j)));
+        }
+
+        [Fact]
         public void TracingStopsBesideAnUndefinedCellAndRefusesBadStarts()
         {
             var z = Radial(5, 1);

@@ -186,11 +186,20 @@ namespace CatchmentDelineation.Tests
             using (var driver = Ready())
             {
                 saved = driver.Manager.DelineationData;
+                saved.mapProjection_SourceRaster = Utm;
                 saved.SavePreprocessedDelineationData(ppdd);
             }
 
+            var shp = TestData.TempFile(".shp");
+            var attributes = new NetTopologySuite.Features.AttributesTable { { "name", "a" } };
+            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { new NetTopologySuite.Features.Feature(new NetTopologySuite.Geometries.Point(X(1), Y(1)), attributes) }, shp);
             using (var driver = new FormDriver())
             {
+                // After a canceled run, with an overlay that has no projection.
+                driver.Form.AddShapeFileFeatureLayer(new ShapeFileFeatureLayer(shp));
+                driver.ChooseDem(Format.esriACSII, Asc());
+                driver.Form.BeginInvoke(new Action(() => driver.Click("button_CancelPreproccessing_Click")));
+                driver.Preprocess();
                 driver.ChooseDem(Format.preprocessedDEM, ppdd);
                 driver.Preprocess();
                 Assert.True(OnMapPage(driver));
@@ -285,6 +294,12 @@ namespace CatchmentDelineation.Tests
                 Assert.True(Covers(catchment, 5, 5));
                 Assert.False(Free(driver, 5, 3));
                 Assert.Empty(driver.Map.TrackOverlay.TrackShapeLayer.InternalFeatures);
+                driver.Click("toolStripButtonPan_Click");
+                driver.ClickAt(X(14), Y(3));
+                driver.ClickAt(X(17), Y(6));
+                driver.ClickAt(X(11), Y(6));
+                driver.DoubleClickAt(X(11), Y(6));
+                Assert.Single(driver.Catchments);
             }
         }
 

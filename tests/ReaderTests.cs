@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using LANNOLOR.Generic.MikeZero.DFS;
+using LANNOLOR.Generic.MikeZero.DFS.dfs123;
+using LANNOLOR.Generic.MikeZero.EUM;
 using LANNOLOR.MHydro.CatchmentDelineation.GUI;
 using Xunit;
 using T = CatchmentDelineation.Tests.TestData;
@@ -37,6 +40,34 @@ namespace CatchmentDelineation.Tests
             Assert.True(read);
             Assert.Equal(new[] { T.Nx, T.Ny, 10, 5, T.Xll, T.Yll, -30 }, new[] { nx, ny, dx, dy, x, y, rotation });
             Assert.Equal("NON-UTM", projection);
+        }
+
+        [Fact]
+        public void Dfs2InFeetConvertsElevationsButKeepsDeleteValues()
+        {
+            var path = T.TempFile(".dfs2");
+            var factory = new DfsFactory();
+            var builder = Dfs2Builder.Create("title", "test", 1);
+            builder.SetGeographicalProjection(factory.CreateProjectionGeoOrigin("NON-UTM", 0, 0, 0));
+            builder.SetSpatialAxis(factory.CreateAxisEqD2(eumUnit.eumUmeter, 2, 0, 1, 1, 0, 1));
+            builder.DeleteValueFloat = T.DelVal;
+            builder.AddDynamicItem("Elevation", eumQuantity.Create(eumItem.eumIBathymetry, eumUnit.eumUfeet), DfsSimpleType.Float, DataValueType.Instantaneous);
+            builder.CreateFile(path);
+            var file = builder.GetFile();
+            file.WriteItemTimeStepNext(0, new[] { 10f, T.DelVal });
+            file.Close();
+            var dem = Dfs2FileRasterElevationFactory.OpenDfs2File(path, 1, out bool opened);
+            Assert.True(opened);
+            Assert.Equal(new[] { 3.048f, T.DelVal }, dem.fArrar);
+        }
+
+        [Fact]
+        public void EsriGridIsClosedAfterReading()
+        {
+            var path = T.WriteAsc(T.Valleys(), T.Nx, T.Ny);
+            EsriRasterASCII_DEMFactory.GetRasterInfo(path, out _, out _, out _, out _, out _, out _);
+            EsriRasterASCII_DEMFactory.ReadEsriRasterAsciifile(path, out _);
+            File.WriteAllText(path, "");
         }
 
         [Fact]
@@ -101,6 +132,9 @@ namespace CatchmentDelineation.Tests
                 EsriRasterASCII_DEMFactory.ReadHeader(reader, out _, out _, out _, out _, out _, out bool header);
                 Assert.False(header);
             }
+
+            Assert.Null(EsriRasterASCII_DEMFactory.ReadEsriRasterAsciifile(WriteLines("ncols x", "nrows 2", "xllcorner 0", "yllcorner 0", "cellsize 1", "1 2"), out bool badHeader));
+            Assert.False(badHeader);
 
             var shortGrid = WriteLines("ncols 2", "nrows 2", "xllcorner 0", "yllcorner 0", "cellsize 1", "1 2", "3");
             Assert.Equal("Invalid number of pixels found.", Assert.Throws<Exception>(() => EsriRasterASCII_DEMFactory.ReadEsriRasterAsciifile(shortGrid, out _)).Message);

@@ -106,12 +106,22 @@ namespace CatchmentDelineation.Tests
         public readonly Collection<Feature> Catchments = new Collection<Feature>();
         public readonly Collection<Feature> Outlets = new Collection<Feature>();
         public readonly DelineateForm Form;
+        private readonly Timer _messageBoxCloser = new Timer { Interval = 100 };
 
         public FormDriver(bool riverTracingOnly = false)
         {
             this.Form = new DelineateForm(this.Branches, this.Catchments, this.Outlets);
             this.Form.RiverTracingOnly = riverTracingOnly;
             this.Form.Show();
+            // A message box waits for a click: it is closed, so that a test goes on and fails instead of hanging.
+            this._messageBoxCloser.Tick += (sender, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    box.Close();
+                }
+            };
+            this._messageBoxCloser.Start();
         }
 
         public WinformsMap Map => this.Get<WinformsMap>("map");
@@ -194,6 +204,7 @@ namespace CatchmentDelineation.Tests
 
         public void Dispose()
         {
+            this._messageBoxCloser.Dispose();
             this.Form.Dispose();
         }
     }
