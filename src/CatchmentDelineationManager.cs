@@ -134,9 +134,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 return null;
 
             LineShape outLineShapeFrom_DEMProjection = new LineShape(outBranchLineString.ToBinary());
-            LineShape outLineShape = _ReprojectFeatureToDEM(outLineShapeFrom_DEMProjection, false) as LineShape;
-
-            return outLineShape;
+            return _ReprojectFeatureToDEM(outLineShapeFrom_DEMProjection, false) as LineShape;
         }
 
         public void RemoveBranch(string id)
@@ -227,8 +225,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             PointShape downstreamPoint_DEMProjection = _ReprojectFeatureToDEM(downstreamPoint, true) as PointShape;
             Solutions.GISManager.Common.Point point_new_DEMProjection = new Solutions.GISManager.Common.Point(downstreamPoint_DEMProjection.X, downstreamPoint_DEMProjection.Y);
 
-            bool canAdd = _delineationEngine.CanAddCatchmentAtPoint(point_new_DEMProjection);
-            return canAdd;
+            return _delineationEngine.CanAddCatchmentAtPoint(point_new_DEMProjection);
         }
 
         /// <summary>
@@ -410,9 +407,9 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             {
                 // The projection is opened before it is returned so the reprojection calls can use
                 // it at once.
-                var _FeatureToDemProjection = new LANNOLOR.MapSuite.Core.PrjProjection( FeatureProjection, targetProjStr);
-                _FeatureToDemProjection.Open();
-                return _FeatureToDemProjection;
+                var featureToDemProjection = new LANNOLOR.MapSuite.Core.PrjProjection( FeatureProjection, targetProjStr);
+                featureToDemProjection.Open();
+                return featureToDemProjection;
             }
 
             return null;

@@ -96,10 +96,10 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             {
                 // Catchment delineation and pre-processing
                 if (tabPageMap != tabControl.SelectedTab)
-                    return 57480;
+                    return (int)HelpTopicDefinition.HelpTopicIDS.ID_CatchmentDelineation_SETUP;
                 
                 // Map for editing
-                return 57481;
+                return (int)HelpTopicDefinition.HelpTopicIDS.ID_CatchmentDelineation_MAP;
             }
         }
 
@@ -661,14 +661,14 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                             Feature branchFeature = branchFeatures[0];
                             var branchShape = branchFeature.GetShape() as LineShape;
 
-                            var projectedPoint = ((BaseShape)branchShape).GetClosestPointTo(extent_point, GeographyUnit.Meter);
+                            var projectedPoint = branchShape.GetClosestPointTo(extent_point, GeographyUnit.Meter);
                             var firstPoint = new PointShape(branchShape.Vertices[0].X, branchShape.Vertices[0].Y);
                             // dist1 is the distance to the nearest point of the whole line and
                             // dist2 the distance to its first vertex. When they are equal, the
                             // projected point lies at the first vertex, and the point is snapped
                             // exactly onto it.
-                            var dist1 = ((BaseShape)projectedPoint).GetDistanceTo(branchShape, GeographyUnit.Meter, DistanceUnit.Meter);
-                            var dist2 = ((BaseShape)projectedPoint).GetDistanceTo(firstPoint, GeographyUnit.Meter, DistanceUnit.Meter);
+                            var dist1 = projectedPoint.GetDistanceTo(branchShape, GeographyUnit.Meter, DistanceUnit.Meter);
+                            var dist2 = projectedPoint.GetDistanceTo(firstPoint, GeographyUnit.Meter, DistanceUnit.Meter);
                             if (dist1 == dist2)
                             {
                                 // snapping to the head of the feature
@@ -1862,8 +1862,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
          
                     if (this.radioButton_NoProj.Checked)
                     {
-                        PrjProjection retfeature = null;
-                        return retfeature;
+                        return null;
                     }
                     else if (this.radioButton_Projection.Checked)
                     {

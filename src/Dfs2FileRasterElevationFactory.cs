@@ -67,9 +67,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             // Origin and cell size are both divided by the same scale, so the grid stays
             // consistent in projection units.
             var origo = new Point(X / scale, Y / scale);
-            var raster = new ElevationRaster(origo, nx, ny, dx / scale, dy / scale, rotation, fDelVal, Arr);
-
-            return raster;
+            return new ElevationRaster(origo, nx, ny, dx / scale, dy / scale, rotation, fDelVal, Arr);
         }
         /// <summary>
         /// Reads the first time step of the item.
@@ -104,10 +102,10 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 ny = dfsAxis.YCount;
                 dx = dfsAxis.Dx;
                 dy = dfsAxis.Dy;
-                // Cell sizes are converted from the axis unit to unit code 1000, which the
-                // trailing comments mark as meters. If the conversion fails, the file is rejected.
-                if (EUMWrapper.eumConvertUnit((int)dfsAxis.AxisUnit, dx, 1000, out dx) == false) throw new Exception(); //To Meter
-                if (EUMWrapper.eumConvertUnit((int)dfsAxis.AxisUnit, dy, 1000, out dy) == false) throw new Exception(); //To Meter
+                // Cell sizes are converted from the axis unit to meters. If the conversion fails, the
+                // file is rejected.
+                if (EUMWrapper.eumConvertUnit((int)dfsAxis.AxisUnit, dx, (int)eumUnit.eumUmeter, out dx) == false) throw new Exception(); //To Meter
+                if (EUMWrapper.eumConvertUnit((int)dfsAxis.AxisUnit, dy, (int)eumUnit.eumUmeter, out dy) == false) throw new Exception(); //To Meter
 
                 sUTM = dfsFile.FileInfo.Projection.WKTString;
                 long0 = dfsFile.FileInfo.Projection.Longitude;

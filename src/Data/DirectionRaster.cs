@@ -82,7 +82,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.Data
         internal int GetDownstreamIndex(int index)
         {
             int direction = this._directions[index];
-            if (direction >= 8)
+            if (direction >= (int)directionEnum.NONE)
             {
                 return -1;
             }
