@@ -22,7 +22,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         {
             string txtLine = string.Empty;
             char[] Sep = " ,\t".ToCharArray(); //Both comma, or space or tab can be sep sign.
-            CultureInfo _culture = CultureInfo.InvariantCulture;
+            CultureInfo culture = CultureInfo.InvariantCulture;
             using FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             using StreamReader sr = new StreamReader(fs);
 
@@ -34,7 +34,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             if (!status)
                 return null;
 
-            double minElevation = 0.0;
+            double rotation = 0.0;
 
             // Read Data
             int nRow = 6;
@@ -47,7 +47,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             float DelVal = -9999f;
             if (items.Length != nx)
             {
-                DelVal = Convert.ToSingle(items[items.Length - 1], _culture);
+                DelVal = Convert.ToSingle(items[items.Length - 1], culture);
                 txtLine = sr.ReadLine();
                 nRow++;
             }
@@ -69,7 +69,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                         break;
                     try
                     {
-                        float val = float.Parse(item, NumberStyles.Float, _culture);
+                        float val = float.Parse(item, NumberStyles.Float, culture);
                         int i = rowIdx * nx + colIdx;
                         idx++;
                         colIdx++;
@@ -93,7 +93,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 throw new Exception("Invalid number of pixels found.");
 
             // The rotation argument is 0, and cells are square with size cellsize.
-            var elevationModel = new ElevationRaster(new LANNOLOR.Solutions.GISManager.Common.Point(xllcorner, yllcorner), nx, ny, cellsize, cellsize, minElevation, DelVal, arr);
+            var elevationModel = new ElevationRaster(new LANNOLOR.Solutions.GISManager.Common.Point(xllcorner, yllcorner), nx, ny, cellsize, cellsize, rotation, DelVal, arr);
 
             status = true;
             return elevationModel;
@@ -132,7 +132,6 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
         {
             try
             {
-                CultureInfo _culture = CultureInfo.InvariantCulture;
                 char[] Sep = " ,\t".ToCharArray(); //Both comma, or space or tab can be sep sign.
                 CultureInfo culture = CultureInfo.InvariantCulture;
 
@@ -149,17 +148,17 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 txtLine = sReader.ReadLine();
                 len = txtLine.Length;
                 items = txtLine.Split(Sep, len);
-                xllcorner = Convert.ToDouble(items[items.Length - 1], _culture);
+                xllcorner = Convert.ToDouble(items[items.Length - 1], culture);
 
                 txtLine = sReader.ReadLine();
                 len = txtLine.Length;
                 items = txtLine.Split(Sep, len);
-                yllcorner = Convert.ToDouble(items[items.Length - 1], _culture);
+                yllcorner = Convert.ToDouble(items[items.Length - 1], culture);
 
                 txtLine = sReader.ReadLine();
                 len = txtLine.Length;
                 items = txtLine.Split(Sep, len);
-                cellsize = Convert.ToDouble(items[items.Length - 1], _culture);
+                cellsize = Convert.ToDouble(items[items.Length - 1], culture);
 
                 status = true;
                 return;

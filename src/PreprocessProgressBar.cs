@@ -10,7 +10,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
         private const int WM_PAINT = 0x000F;
         private Graphics g;
-        private bool bs;
+        private bool hasGraphics;
 
         #endregion private fields
 
@@ -24,14 +24,12 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
 
         private void DrawText()
         {
-            SizeF L;
-            L = new SizeF();
             // Measuring with the control width lets the text wrap, and the size centres it on both
             // axes.
-            L = g.MeasureString(MyText, Font, Width,
+            SizeF textSize = g.MeasureString(MyText, Font, Width,
                 System.Drawing.StringFormat.GenericDefault);
             g.DrawString(MyText, Font, System.Drawing.Brushes.Black,
-                (Width - L.Width) / 2, (Height - L.Height) / 2);
+                (Width - textSize.Width) / 2, (Height - textSize.Height) / 2);
         }
 
         #endregion private methods
@@ -44,14 +42,14 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
             // The Graphics is tied to this window handle, so it is created here and disposed when
             // the handle goes away.
             g = Graphics.FromHwnd(Handle);
-            bs = true;
+            hasGraphics = true;
         }
 
         protected override void OnHandleDestroyed(System.EventArgs e)
         {
             base.OnHandleDestroyed(e);
             g.Dispose();
-            bs = false;
+            hasGraphics = false;
         }
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
@@ -65,7 +63,7 @@ namespace LANNOLOR.MHydro.CatchmentDelineation.GUI
                 case WM_PAINT:
                     // Paint messages can arrive when no handle-bound Graphics exists, so text is
                     // drawn only while one does.
-                    if (bs)
+                    if (hasGraphics)
                     {
                         DrawText();
                     }
