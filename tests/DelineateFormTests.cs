@@ -13,8 +13,8 @@ using Format = LANNOLOR.MHydro.CatchmentDelineation.GUI.DelineateForm.RasterForm
 
 namespace CatchmentDelineation.Tests
 {
-    /// <summary>One test per job of the form (PLAN.md jobs 1-19), driven as a user does, then the rules they rest on.</summary>
-    public class JobTests
+    /// <summary>One test per task of the dialog, driven as a user does, then the rules they rest on.</summary>
+    public class DelineateFormTests
     {
         private const string Geo = "GEOGCS[\"WGS 84\",DATUM[\"WGS_1984\",SPHEROID[\"WGS 84\",6378137,298.257223563]],PRIMEM[\"Greenwich\",0],UNIT[\"degree\",0.0174532925199433]]";
 

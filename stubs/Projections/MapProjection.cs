@@ -41,7 +41,7 @@ namespace LANNOLOR.Projections
 
             try
             {
-                return new CoordinateSystemFactory().CreateFromWkt(wkt) as CoordinateSystem;
+                return new CoordinateSystemFactory().CreateFromWkt(wkt);
             }
             catch (Exception)
             {
